@@ -68,7 +68,7 @@ namespace WebsiteSubmitter
 
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             {
-                using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.ASCII))
+                using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
                 {
                     var xmlDoc = new XmlDocument();
 

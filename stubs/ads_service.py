@@ -18,7 +18,7 @@ class Handler(BaseHTTPRequestHandler):
             program = parse_qs(url.query).get("ProgramId", [""])[0]
             ads = ET.Element("ArrayOfAdRotator")
             ads.extend(ad for ad in ET.parse(os.path.join(FOLDER, "ads.xml")).getroot() if ad.findtext("ProgramId") == program)
-            return self.answer(ET.tostring(ads), "application/xml")
+            return self.answer(ET.tostring(ads, "utf-8"), "application/xml; charset=utf-8")
         path = os.path.join(FOLDER, os.path.basename(url.path))
         if not os.path.isfile(path):
             return self.send_error(404)

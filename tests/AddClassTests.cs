@@ -18,8 +18,8 @@ public class AddClassTests
         var ads = new AddClass().PopulateAds().OrderBy(ad => ad.Id).ToList();
 
         Assert.Equal(new[] { 1, 2 }, ads.Select(ad => ad.Id));
-        Assert.Equal(new[] { "http://ads.example/one", "http://ads.example/two" }, ads.Select(ad => ad.Link));
-        Assert.Equal(new[] { Path.Combine(folder, "wide.png"), Path.Combine(folder, "tall.png") }, ads.Select(ad => ad.ImageLocation));
+        Assert.Equal(new[] { "http://ads.example/one", "http://ads.example/über" }, ads.Select(ad => ad.Link));
+        Assert.Equal(new[] { Path.Combine(folder, "wide.png"), Path.Combine(folder, "größe.png") }, ads.Select(ad => ad.ImageLocation));
         Assert.Equal(new[] { "468x60", "120x240" }, ads.Select(ad => ad.Image.Width + "x" + ad.Image.Height));
         Assert.Equal(new[] { folder }, Directory.GetFileSystemEntries(root));
     }
