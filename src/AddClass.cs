@@ -89,9 +89,9 @@ namespace WebsiteSubmitter
                     if (imagePath == null)
                         continue;
 
-                    using (WebClient Client = new WebClient())
+                    using (WebClient client = new WebClient())
                     {
-                        Client.DownloadFile(new Uri(item.ImageUrl), imagePath);
+                        client.DownloadFile(new Uri(item.ImageUrl), imagePath);
                     }
 
                     // Image.FromFile keeps the file open until the Image is disposed, so the
