@@ -12,7 +12,6 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Xml;
 using System.Xml.Serialization;
 
 namespace WebsiteSubmitter
@@ -45,7 +44,6 @@ namespace WebsiteSubmitter
             if (!Directory.Exists(imageDirectory))
                 Directory.CreateDirectory(imageDirectory);
 
-            var files = Directory.GetFiles(imageDirectory);
             var allImages = new List<ImageClass>();
 
             LoadAdsFromDB(imageDirectory, allImages);
@@ -70,8 +68,6 @@ namespace WebsiteSubmitter
             {
                 using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
                 {
-                    var xmlDoc = new XmlDocument();
-
                     var xmlSerializer = new XmlSerializer(typeof(List<AdRotator>));
                     // The whole body is read as text and then deserialized as a list of AdRotator
                     // elements.
