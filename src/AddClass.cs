@@ -66,7 +66,7 @@ namespace WebsiteSubmitter
 
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             {
-                using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+                using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
                     var xmlSerializer = new XmlSerializer(typeof(List<AdRotator>));
                     // The whole body is read as text and then deserialized as a list of AdRotator
