@@ -1,7 +1,7 @@
 /*
  * Fetches the banner list for the configured program as XML from a fixed web service, downloads
  * each banner image into a per-user application-data folder, and returns them as ImageClass
- * entries. PopulateAds prepares the folder, then LoadAdsFromDB requests and deserializes the list
+ * entries. PopulateAds prepares the folder, then LoadAdsFromService requests and deserializes the list
  * into AdRotator items. Each item's file name is checked by ResolveImagePath before its image is
  * downloaded and loaded. A failing banner is skipped without stopping the others.
  */
@@ -46,12 +46,12 @@ namespace WebsiteSubmitter
 
             var allImages = new List<ImageClass>();
 
-            LoadAdsFromDB(imageDirectory, allImages);
+            LoadAdsFromService(imageDirectory, allImages);
 
             return allImages;
         }
 
-        private static void LoadAdsFromDB(string imageDirectory, List<ImageClass> allImages)
+        private static void LoadAdsFromService(string imageDirectory, List<ImageClass> allImages)
         {
             // A missing ProgramId setting gives 0, and a non-numeric one throws FormatException.
             var applicationId = Convert.ToInt32(ConfigurationManager.AppSettings["ProgramId"]);
